@@ -329,7 +329,7 @@ namespace EmojiChat
         /// Matches anywhere in the text. Singleline lets '.' cross newlines, so multi-line messages
         /// that contain an emojiname= tag still count as emoji.
         /// </summary>
-        static readonly Regex emojiRegex = new Regex(@".*emojiname=([^"" ]|("")?[1-9]{0,2}""|(""]]))).*", RegexOptions.Singleline);
+        static readonly Regex emojiRegex = new Regex(@".*emojiname=([^"" ]|("")?[1-9]{0,2}""|(""]])).*", RegexOptions.Singleline);
 
         protected bool HasEmoji(String content)
         {

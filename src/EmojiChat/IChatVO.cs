@@ -1,0 +1,9 @@
+namespace EmojiChat
+{
+    /// <summary>
+    /// Extra data that a chat message may carry.
+    /// </summary>
+    public interface IChatVO
+    {
+    }
+}
