@@ -158,6 +158,7 @@ namespace EmojiChat
         protected override void GameStart()
         {
             emojiButton.onClick.AddListener(ClickEmojiBtn);
+            sendBtn.onClick.AddListener(() => call_MyMSG(inputText.text));
 
 
             // includeInactive is true, so buttons are found even while the emoji panel is hidden.
@@ -361,6 +362,7 @@ namespace EmojiChat
             tempTxt = tempGo.transform.FindChild("pop_img/chatContent").GetComponent<EmojiChatText>();
             
             #region 屏蔽词
+            tempTxt.text = text;
             if (ChatBase.WordFilter.FilterFn != null)
             {
                 tempTxt.text = ChatBase.WordFilter.FilterFn(text);
@@ -714,7 +716,7 @@ namespace EmojiChat
             GameObject go = systemNotice.transform.Find("pop_img").gameObject;
 
             GameObject subgo = systemNotice.transform.Find("pop_img/chatContent").gameObject;
-            EmojiChatText textsys = subgo.transform.Find("pop_img/chatContent").GetComponent<EmojiChatText>();
+            EmojiChatText textsys = subgo.GetComponent<EmojiChatText>();
             var s = msg;
             textsys.text = s;
             // Notice height is preferredHeight + 20 + 20. For example, 30 gives 70.
