@@ -19,7 +19,7 @@ public class EmojiChatText : Text, IPointerClickHandler
     /// </summary>
     private static readonly StringBuilder _textBuilder = new StringBuilder();
     //匹配超链接文本的正则表达式
-    private static readonly Regex _hrefRegex = new Regex("HREF_PATTERN_PLACEHOLDER", RegexOptions.Singleline);
+    private static readonly Regex _hrefRegex = new Regex("创造超级链接坐标点((.*?))创造超级链接坐标点的结束", RegexOptions.Singleline);
 
     [SerializeField]
     private HrefClickEvent _onHrefClick = new HrefClickEvent();
