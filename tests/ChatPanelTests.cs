@@ -31,7 +31,7 @@ public class ChatPanelTests
         return bubble.Find("pop_img/chatContent").GetComponent<EmojiChatText>();
     }
 
-    static object[] Listen(Enum_ChatEvent e, System.Action body)
+    internal static object[] Listen(Enum_ChatEvent e, System.Action body)
     {
         object[] got = null;
         System.Func<object[], bool> handler = args => { got = args; return true; };

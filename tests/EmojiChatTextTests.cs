@@ -1,4 +1,3 @@
-using calvadorGame;
 using EmojiChat;
 using UnityEngine;
 using Xunit;
@@ -24,19 +23,15 @@ public class EmojiChatTextTests
 
         string name = null;
         text.onHrefClick.AddListener(n => name = n);
-        object[] got = null;
-        System.Func<object[], bool> handler = args => { got = args; return true; };
-        Facade.instance.AddEvent(Enum_ChatEvent.TextLink_Click.ToString(), handler);
         Vector2 origin = text.rectTransform.position;
         Vector2 onJoin = (Vector2)Vertex(text, 0).position + new Vector2(1, -1);
-        ChatPanelTests.Click(text.gameObject, origin + onJoin);
-        Assert.Null(got);
-
         int link = "join <color=#3366CC>".Length * 4;
         Vector2 onLink = ((Vector2)Vertex(text, link).position + (Vector2)Vertex(text, link + 2).position) * 0.5f;
-        ChatPanelTests.Click(text.gameObject, origin + onLink);
-        Facade.instance.RemoveEvent(Enum_ChatEvent.TextLink_Click.ToString(), handler);
 
+        object[] missed = ChatPanelTests.Listen(Enum_ChatEvent.TextLink_Click, () => ChatPanelTests.Click(text.gameObject, origin + onJoin));
+        object[] got = ChatPanelTests.Listen(Enum_ChatEvent.TextLink_Click, () => ChatPanelTests.Click(text.gameObject, origin + onLink));
+
+        Assert.Null(missed);
         Assert.Equal("team", name);
         Assert.Equal(new object[] { vo }, got);
     }
