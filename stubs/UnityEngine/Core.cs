@@ -194,18 +194,11 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        [SerializeField]
-        bool m_Enabled = true;
-
-        public bool enabled
-        {
-            get { return m_Enabled; }
-            set { m_Enabled = value; }
-        }
+        public bool enabled = true;
 
         public bool isActiveAndEnabled
         {
-            get { return m_Enabled && !destroyed && gameObject.activeInHierarchy; }
+            get { return enabled && !destroyed && gameObject.activeInHierarchy; }
         }
     }
 
@@ -231,33 +224,12 @@ namespace UnityEngine
 
     public class Transform : Component
     {
-        [SerializeField]
-        Vector3 m_LocalPosition;
-        [SerializeField]
-        Vector3 m_LocalScale = Vector3.one;
-        [SerializeField]
-        Quaternion m_LocalRotation = Quaternion.identity;
+        public Vector3 localPosition;
+        public Vector3 localScale = Vector3.one;
+        public Quaternion localRotation = Quaternion.identity;
         internal readonly List<Transform> children = new List<Transform>();
 
         public Transform parent { get; private set; }
-
-        public Vector3 localPosition
-        {
-            get { return m_LocalPosition; }
-            set { m_LocalPosition = value; }
-        }
-
-        public Vector3 localScale
-        {
-            get { return m_LocalScale; }
-            set { m_LocalScale = value; }
-        }
-
-        public Quaternion localRotation
-        {
-            get { return m_LocalRotation; }
-            set { m_LocalRotation = value; }
-        }
 
         /// <summary>No rotation or scale here: the sum of the local positions up the parents.</summary>
         public Vector3 position
@@ -305,14 +277,10 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        [SerializeField]
-        Vector2 m_SizeDelta;
-        [SerializeField]
-        Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
-        [SerializeField]
-        Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
-        [SerializeField]
-        Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
+        public Vector2 sizeDelta;
+        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
+        public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchoredPosition
         {
@@ -324,30 +292,6 @@ namespace UnityEngine
         {
             get { return localPosition; }
             set { localPosition = value; }
-        }
-
-        public Vector2 sizeDelta
-        {
-            get { return m_SizeDelta; }
-            set { m_SizeDelta = value; }
-        }
-
-        public Vector2 anchorMin
-        {
-            get { return m_AnchorMin; }
-            set { m_AnchorMin = value; }
-        }
-
-        public Vector2 anchorMax
-        {
-            get { return m_AnchorMax; }
-            set { m_AnchorMax = value; }
-        }
-
-        public Vector2 pivot
-        {
-            get { return m_Pivot; }
-            set { m_Pivot = value; }
         }
 
         public Vector2 offsetMin
