@@ -12,20 +12,24 @@ public class ChatBaseTests
     [Fact]
     public void BadWordListMasksListedWordsOnly()
     {
-        WordFilter.setWordsFilter("坏蛋、、spam");
+        WordFilter.setWordsFilter("、");
+        Assert.Equal("good", WordFilter.wordsfilter("good"));
+        WordFilter.setWordsFilter("坏蛋、、spam、a+");
 
         Assert.True(WordFilter.hasblockwords("you 坏蛋!"));
         Assert.False(WordFilter.hasblockwords("good morning"));
         Assert.Equal("you***", WordFilter.wordsfilter("you 坏蛋!"));
         Assert.Equal("good morning", WordFilter.wordsfilter("good morning"));
         Assert.Equal(new[] { " spam" }, WordFilter.getblockwords("no spam").ToArray());
+        Assert.Equal("c***b", WordFilter.wordsfilter("c a+ b"));
     }
 
     [Fact]
     public void KeywordFilterMasksKeywordTheTextHolds()
     {
-        WordFilter.SetKeyWords(new[] { "fool" });
+        WordFilter.SetKeyWords(new[] { "fool", "1+1", "" });
 
+        Assert.Equal("***=2", WordFilter.FilterFn("1+1=2"));
         Assert.Equal("you *** and you", WordFilter.FilterFn("you fool and you"));
     }
 

@@ -11,10 +11,10 @@ namespace ChatBase
     {
         public static Delegate_Filter FilterFn;
         /// <summary>
-        /// Matches the empty position between any two characters, so Replace inserts a gap pattern
-        /// there: "abc" becomes "a[^0-9A-ZZa-z]*b[^0-9A-ZZa-z]*c".
+        /// Matches the empty position between any two characters of an escaped word, so Replace
+        /// inserts a gap pattern there: "abc" becomes "a[^0-9A-ZZa-z]*b[^0-9A-ZZa-z]*c".
         /// </summary>
-        private static readonly Regex REGEX_NOP = new Regex("(?<=.)(?=.)", RegexOptions.Compiled);
+        private static readonly Regex REGEX_NOP = new Regex(@"(?<=^(?:\\.|[^\\])+)(?=.)", RegexOptions.Compiled);
         private static readonly Regex REGEX_LETTER_NUMBER_END = new Regex("[0-9A-Za-z]$", RegexOptions.Compiled);
         private static readonly Regex REGEX_LETTER_NUMBER_START = new Regex("^[0-9A-Za-z]", RegexOptions.Compiled);
         private static Regex _regex = null;
@@ -26,8 +26,7 @@ namespace ChatBase
         }
 
         /// <summary>
-        /// Built once on first use; calling setWordsFilter afterwards does not rebuild it, so the
-        /// list must be set before any filtering call.
+        /// Built on first use after each setWordsFilter call.
         /// </summary>
         private static Regex InitBadWordsRegex()
         {
@@ -58,8 +57,7 @@ namespace ChatBase
 
         /// <summary>
         /// Each word becomes one alternative wrapped in runs of non-alphanumerics, so surrounding
-        /// symbols are matched and masked with the word. Words are inserted unescaped, so regex
-        /// metacharacters in the list act as pattern syntax.
+        /// symbols are matched and masked with the word. Words are matched as plain text.
         /// </summary>
         private static string GetRegexFormBadWordString()
         {
@@ -75,33 +73,37 @@ namespace ChatBase
                 // literally, without gaps between their characters.
                 if (word.Length == 1)
                 {
-                    pattern.AppendFormat("|[^0-9A-ZZa-z]*({0})[^0-9A-ZZa-z]*", word);
+                    pattern.AppendFormat("|[^0-9A-ZZa-z]*({0})[^0-9A-ZZa-z]*", Regex.Escape(word));
                     continue;
                 }
                 else if (REGEX_LETTER_NUMBER_END.IsMatch(word))
                 {
-                    pattern.AppendFormat("|[^0-9A-ZZa-z]*({0})[^0-9A-ZZa-z]*", word);
+                    pattern.AppendFormat("|[^0-9A-ZZa-z]*({0})[^0-9A-ZZa-z]*", Regex.Escape(word));
                     continue;
                 }
                 else if (REGEX_LETTER_NUMBER_START.IsMatch(word))
                 {
-                    string pattern1 = REGEX_NOP.Replace(word, "[^0-9A-ZZa-z]*");
+                    string pattern1 = REGEX_NOP.Replace(Regex.Escape(word), "[^0-9A-ZZa-z]*");
                     pattern.AppendFormat("|[^0-9A-ZZa-z]*({0})[^0-9A-ZZa-z]*", pattern1);
                     continue;
                 }
                 else
                 {
-                    string pattern2 = REGEX_NOP.Replace(word, "[^0-9A-ZZa-z]*");
+                    string pattern2 = REGEX_NOP.Replace(Regex.Escape(word), "[^0-9A-ZZa-z]*");
                     pattern.AppendFormat("|[^0-9A-ZZa-z]*({0})[^0-9A-ZZa-z]*", pattern2);
                     continue;
                 }
             }
-            // Drops the leading "|" of the first alternative. With no words the pattern is empty
-            // and matches every input.
+            // Drops the leading "|" of the first alternative. With no words the pattern matches
+            // nothing.
             if (pattern.Length > 0)
             {
                 pattern.Remove(0, "|".Length);
 
+            }
+            else
+            {
+                pattern.Append("(?!)");
             }
             return pattern.ToString();
         }
@@ -111,6 +113,7 @@ namespace ChatBase
             // The configured list is split on '、'; doubled or trailing separators give empty
             // entries, which the pattern builder skips.
             _words = str.Split('、');
+            _regex = null;
         }
 
 
@@ -153,10 +156,11 @@ namespace ChatBase
             for (int i = 0; i < m_KeyWords.Length; i++)
             {
                 // Contains is case-sensitive while the replacement ignores case, so only an
-                // exact-case hit triggers masking; the first keyword found ends the pass.
-                if (temp.Contains(m_KeyWords[i]))
+                // exact-case hit triggers masking; the first keyword found ends the pass. Empty
+                // keywords are skipped, and keywords are matched as plain text.
+                if (m_KeyWords[i].Length > 0 && temp.Contains(m_KeyWords[i]))
                 {
-                    return (new Regex(m_KeyWords[i], RegexOptions.IgnoreCase | RegexOptions.Compiled)).Replace(temp, "***");
+                    return (new Regex(Regex.Escape(m_KeyWords[i]), RegexOptions.IgnoreCase | RegexOptions.Compiled)).Replace(temp, "***");
                 }
             }
             return temp;
