@@ -99,6 +99,7 @@ public class ChatPanelTests
         Engine.Frame(0.1f);
 
         Assert.Equal(0, chat.goContent.transform.childCount);
+        Assert.Equal(new Vector2(640, 461), chat.goContent.GetComponent<RectTransform>().sizeDelta);
     }
 
     [Fact]
@@ -179,6 +180,7 @@ public class ChatPanelTests
         Assert.Null(first.parent);
         Assert.Equal(firstAt, ((RectTransform)second).anchoredPosition);
         Assert.Equal(second, Bubble(chat, 0));
+        Assert.Equal(0f, chat.goContent.GetComponent<RectTransform>().anchoredPosition.x);
     }
 
     [Fact]

@@ -86,6 +86,7 @@ namespace EmojiChat
         static GameObject Bubble(GameObject parent, string name, Font font, float nameX)
         {
             GameObject bubble = Child(parent, name);
+            bubble.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 80);
             Label<Text>(bubble, "name_txt", font).rectTransform.anchoredPosition = new Vector2(nameX, 0);
             PopImg(bubble, font);
             return bubble;

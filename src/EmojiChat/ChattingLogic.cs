@@ -238,7 +238,7 @@ namespace EmojiChat
                 chatTotoalHeight = 50;
 
                 goContent.GetComponent<RectTransform>().sizeDelta = new Vector2(
-                        goContent.GetComponent<RectTransform>().rect.x, 461);
+                        goContent.GetComponent<RectTransform>().sizeDelta.x, 461);
 
                 // Destroy is deferred to the end of the frame, so childCount does not shrink
                 // during the loop and every index stays valid.
@@ -260,7 +260,7 @@ namespace EmojiChat
         protected int wid = 0;
 
         /// <summary>
-        /// Shrinks bubble width by 40 for each CreateLink call since the last ReadTalk. For
+        /// Shrinks bubble width by 40 for each CreateLink call since the last message. For
         /// example, two links give a width of -80.
         /// </summary>
         public int width
@@ -276,7 +276,7 @@ namespace EmojiChat
         /// </summary>
         public string CreateLink(string content)
         {
-            // wid is reset to 0 at the start of every ReadTalk.
+            // wid is reset to 0 once AnalySysMsg has shown the message.
             wid++;
             return "创造超级链接坐标点" + content + "创造超级链接坐标点的结束";
         }
@@ -325,6 +325,7 @@ namespace EmojiChat
                 default:
                     break;
             }
+            wid = 0;
         }
         /// <summary>
         /// Matches anywhere in the text. Singleline lets '.' cross newlines, so multi-line messages
@@ -346,7 +347,6 @@ namespace EmojiChat
         /// <param name="type">左右</param>
         protected virtual void ReadTalk(GameObject go, string text, string nickName, uint playerID, int type, IChatVO data = null,bool addLink=true)
         {
-            wid = 0;
             //生成对象
             tempGo = GameObject.Instantiate(go) as GameObject;
             tempGo.transform.SetParent(goContent.transform);
@@ -598,14 +598,14 @@ namespace EmojiChat
                     chatPos.Remove(rtf.gameObject.GetInstanceID());
                 }
 
-                chatTotoalHeight -= rtf.sizeDelta.y;
                 goContent.GetComponent<RectTransform>().sizeDelta = new Vector2(
                     goContent.GetComponent<RectTransform>().sizeDelta.x, chatTotoalHeight);
+                rtf.SetParent(null);
                 Object.Destroy(rtf.gameObject);
 
-                // Starts at 1 because the destroyed child 0 is still present until the end of the
-                // frame. The newly added bubble is the last child, so it is repositioned too.
-                for (int i = 1; i < goContent.transform.childCount; i++)
+                // The removed row is detached at once, so a second trim in the same frame takes the
+                // next row. The newly added bubble is the last child, so it is repositioned too.
+                for (int i = 0; i < goContent.transform.childCount; i++)
                 {
                     RectTransform rtrh = goContent.transform.GetChild(i).GetComponent<RectTransform>();
 
@@ -640,7 +640,7 @@ namespace EmojiChat
                 // its bottom shows.
                 float ssy = goContent.GetComponent<RectTransform>().rect.height - (561 - 100);
 
-                goContent.GetComponent<RectTransform>().anchoredPosition = new Vector2(goContent.GetComponent<RectTransform>().rect.x, ssy);
+                goContent.GetComponent<RectTransform>().anchoredPosition = new Vector2(goContent.GetComponent<RectTransform>().anchoredPosition.x, ssy);
             }
             // Arms the one-shot snap in ScrollBarValueChanged.
             isAddMessage = true;
