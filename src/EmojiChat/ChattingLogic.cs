@@ -14,7 +14,7 @@ using Object = UnityEngine.Object;
 namespace EmojiChat
 {
     /// <summary>
-    /// Chat panel view: bubbles are stacked top-down inside goContent, with chatTotoalHeight as the
+    /// Chat panel view: bubbles are stacked top-down inside goContent, with chatTotalHeight as the
     /// running y offset for the next bubble.
     /// </summary>
     public class ChattingLogic : ViewBasic
@@ -43,8 +43,8 @@ namespace EmojiChat
         [SerializeField]
         protected TextAsset emojitxt;
         protected bool isAddMessage;
-        protected float chatTotoalHeight;
-        protected float PlayerHight;
+        protected float chatTotalHeight;
+        protected float PlayerHeight;
         protected float heightOffset;
         public static Color BlueColor = new Color(0.16f, 0.62f, 1f, 1f);
         public static Color RedColor = new Color(1f, 0.43f, 0.43f, 1f);
@@ -64,12 +64,12 @@ namespace EmojiChat
             tabs = new List<Toggle>();
             Transform myTab = transform.Find("tabs");
             // Every child of "tabs" must carry a Toggle. A child without one adds null and throws
-            // on trans.gameObject.
+            // on tab.gameObject.
             for (int i = 0; i < myTab.transform.childCount; i++)
             {
-                Toggle trans = myTab.transform.GetChild(i).GetComponent<Toggle>();
-                tabs.Add(trans);
-                UGUIEventListener.Get(trans.gameObject).onClick = SelectTab;
+                Toggle tab = myTab.transform.GetChild(i).GetComponent<Toggle>();
+                tabs.Add(tab);
+                UGUIEventListener.Get(tab.gameObject).onClick = SelectTab;
             }
             
 
@@ -177,11 +177,11 @@ namespace EmojiChat
             // A throwaway left bubble showing "●●●" is parented to the panel, not to goContent, so
             // it never enters the layout height. Its shader is re-specified by name and it is
             // destroyed after 0.3 s.
-            var obj = (GameObject)Object.Instantiate(goprefab_left);
-            EmojiChatText rtri = obj.transform.Find("pop_img/chatContent").GetComponent<EmojiChatText>();
-            rtri.text = "●●●";
+            var obj = Object.Instantiate(goprefab_left);
+            EmojiChatText maskText = obj.transform.Find("pop_img/chatContent").GetComponent<EmojiChatText>();
+            maskText.text = "●●●";
             obj.transform.SetParent(this.transform);
-            Material tempMat = rtri.material;
+            Material tempMat = maskText.material;
             obj.transform.localScale = Vector2.one;
             obj.transform.localPosition = Vector2.zero;
             ShaderTools.SpecifyShader(tempMat, tempMat.shader.name);
@@ -235,7 +235,7 @@ namespace EmojiChat
             {
                 // Same starting offset of 50 as the constructor. The content height of 461 equals
                 // the 561 - 100 view threshold used in ReadTalk.
-                chatTotoalHeight = 50;
+                chatTotalHeight = 50;
 
                 goContent.GetComponent<RectTransform>().sizeDelta = new Vector2(
                         goContent.GetComponent<RectTransform>().sizeDelta.x, 461);
@@ -257,7 +257,7 @@ namespace EmojiChat
 
 
 
-        protected int wid = 0;
+        protected int linkCount = 0;
 
         /// <summary>
         /// Shrinks bubble width by 40 for each CreateLink call since the last message. For
@@ -267,7 +267,7 @@ namespace EmojiChat
         {
             get
             {
-                return wid * -40;
+                return linkCount * -40;
             }
         }
 
@@ -276,8 +276,8 @@ namespace EmojiChat
         /// </summary>
         public string CreateLink(string content)
         {
-            // wid is reset to 0 once AnalySysMsg has shown the message.
-            wid++;
+            // linkCount is reset to 0 once AnalySysMsg has shown the message.
+            linkCount++;
             return "创造超级链接坐标点" + content + "创造超级链接坐标点的结束";
         }
 
@@ -325,7 +325,7 @@ namespace EmojiChat
                 default:
                     break;
             }
-            wid = 0;
+            linkCount = 0;
         }
         /// <summary>
         /// Matches anywhere in the text. Singleline lets '.' cross newlines, so multi-line messages
@@ -348,16 +348,15 @@ namespace EmojiChat
         protected virtual void ReadTalk(GameObject go, string text, string nickName, uint playerID, int type, IChatVO data = null,bool addLink=true)
         {
             //生成对象
-            tempGo = GameObject.Instantiate(go) as GameObject;
+            tempGo = GameObject.Instantiate(go);
             tempGo.transform.SetParent(goContent.transform);
 
             tempGo.transform.localScale = Vector3.one;
             tempGo.transform.localPosition =
                 new Vector3(tempGo.transform.localPosition.x, tempGo.transform.localPosition.y, 0);
 
-            String n = nickName;
             UI_Chat_Head head = tempGo.addCompTo<UI_Chat_Head>();
-            head.setNickName(n, playerID, type);
+            head.setNickName(nickName, playerID, type);
             //聊天文本节点
             tempTxt = tempGo.transform.FindChild("pop_img/chatContent").GetComponent<EmojiChatText>();
             
@@ -398,10 +397,10 @@ namespace EmojiChat
 
             if (type == (int)Enum_ChatType.Mine)
             {
-                // Own bubbles sit at x -5 and all others at x 10. y is -chatTotoalHeight, so each
+                // Own bubbles sit at x -5 and all others at x 10. y is -chatTotalHeight, so each
                 // bubble lands below the previous one.
                 tempGo.GetComponent<RectTransform>().anchoredPosition =
-                    new Vector3(-5, -chatTotoalHeight, 0);
+                    new Vector3(-5, -chatTotalHeight, 0);
 
                 // _sex comes from setSex and must be set before the message arrives. Anything
                 // other than Man is shown red. chatItemBg needs at least 6 entries: 0/1 are used
@@ -422,7 +421,7 @@ namespace EmojiChat
             else if (type == (int)Enum_ChatType.Theirs)
             {
                 tempGo.GetComponent<RectTransform>().anchoredPosition =
-                    new Vector3(10f, -chatTotoalHeight, 0);
+                    new Vector3(10f, -chatTotalHeight, 0);
                 if (_sex == Enum_ChatSex.Man)
                 {
                     tempTxt.color = BlueColor;
@@ -439,7 +438,7 @@ namespace EmojiChat
             else
             {
                 tempGo.GetComponent<RectTransform>().anchoredPosition =
-                    new Vector3(10f, -chatTotoalHeight, 0);
+                    new Vector3(10f, -chatTotalHeight, 0);
             }
 
             if (hasEmoji)
@@ -455,11 +454,11 @@ namespace EmojiChat
             RectTransform rimg = tempGo.transform.FindChild("pop_img").GetComponent<RectTransform>();
             // Wrapping case: the bubble gets a fixed width of 580 minus the name width. Its height
             // is preferredHeight + 20 * 0.7, so a preferredHeight of 48 gives 62.
-            if (tempTxt.preferredWidth + 0 > tempTxt.rectTransform.sizeDelta.x)
+            if (tempTxt.preferredWidth > tempTxt.rectTransform.sizeDelta.x)
             {
                 if (type == (int)Enum_ChatType.Mine)
                 {
-                    rimg.sizeDelta = new Vector2(580 - head.getTextWid() - 0, tempTxt.preferredHeight + heightOffset * percentOfHeight);
+                    rimg.sizeDelta = new Vector2(580 - head.getTextWid(), tempTxt.preferredHeight + heightOffset * percentOfHeight);
                     tempTxt.alignment = TextAnchor.UpperLeft;
                     rimg.anchoredPosition = (head.getWordsPosStartMine_img()) + new Vector2(-10, 0);
 
@@ -470,7 +469,7 @@ namespace EmojiChat
                 }
                 else if (type == (int)Enum_ChatType.Theirs)
                 {
-                    rimg.sizeDelta = new Vector2(580 - head.getTextWid() - 0, tempTxt.preferredHeight + heightOffset * percentOfHeight);
+                    rimg.sizeDelta = new Vector2(580 - head.getTextWid(), tempTxt.preferredHeight + heightOffset * percentOfHeight);
                     tempTxt.alignment = TextAnchor.UpperLeft;
                     rimg.anchoredPosition = head.getWordsPosStartOthers() + new Vector2(10, 0);
 
@@ -482,7 +481,7 @@ namespace EmojiChat
                 else if (type == (int)Enum_ChatType.System || type == (int)Enum_ChatType.System2)
                 {
                     // System rows add less padding: 20 * 0.7 * 0.3 = 4.2.
-                    rimg.sizeDelta = new Vector2(580 - head.getTextWid() - 0, tempTxt.preferredHeight + heightOffset * percentOfHeight * 0.3f);
+                    rimg.sizeDelta = new Vector2(580 - head.getTextWid(), tempTxt.preferredHeight + heightOffset * percentOfHeight * 0.3f);
                     rimg.anchoredPosition = head.getWordsPosStartOthers() + new Vector2(10, 0);
 
                     tempTxt.rectTransform.anchoredPosition = head.getWordsPosStartOthers() + new Vector2(35, -5);
@@ -505,7 +504,7 @@ namespace EmojiChat
                     if (type == (int)Enum_ChatType.Mine)
                     {
                         tempTxt.alignment = TextAnchor.UpperRight;
-                        rimg.anchoredPosition = (head.getWordsPosStartMine_img()) + new Vector2(0, 0);
+                        rimg.anchoredPosition = head.getWordsPosStartMine_img();
                         tempTxt.rectTransform.sizeDelta = (rimg.sizeDelta);
                         tempTxt.rectTransform.anchoredPosition =
                             (rimg.anchoredPosition + new Vector2(0, 25));
@@ -513,7 +512,7 @@ namespace EmojiChat
                     else if (type == (int)Enum_ChatType.Theirs)
                     {
                         tempTxt.alignment = TextAnchor.UpperLeft;
-                        rimg.anchoredPosition = (head.getWordsPosStartOthers()) + new Vector2(0, 0);
+                        rimg.anchoredPosition = head.getWordsPosStartOthers();
                         tempTxt.rectTransform.sizeDelta = (rimg.sizeDelta);
                         tempTxt.rectTransform.anchoredPosition =
                             (rimg.anchoredPosition + new Vector2(0, 25));
@@ -560,28 +559,28 @@ namespace EmojiChat
 
             }
 
-            float theirsHeight = 0;
+            float rowHeight = 0;
             //设置删除当前对话项子列条目超出限制的第一个子列
-            if (chatTotoalHeight < 2000)
+            if (chatTotalHeight < 2000)
             {
                 // Emoji rows count as a fixed 110. A text row adds preferredHeight + 20 + 14 + 25,
                 // so a preferredHeight of 24 adds 83.
                 if (hasEmoji)
                 {
-                    theirsHeight = 110;
+                    rowHeight = 110;
                 }
                 else
                 {
-                    theirsHeight = tempTxt.preferredHeight + heightOffset + PlayerHight + 25;
+                    rowHeight = tempTxt.preferredHeight + heightOffset + PlayerHeight + 25;
                 }
 
-                chatTotoalHeight += theirsHeight;
+                chatTotalHeight += rowHeight;
                 // The content only grows on this path. It never shrinks below its current size
                 // here.
-                if (chatTotoalHeight > goContent.GetComponent<RectTransform>().sizeDelta.y)
+                if (chatTotalHeight > goContent.GetComponent<RectTransform>().sizeDelta.y)
                 {
                     goContent.GetComponent<RectTransform>().sizeDelta = new Vector2(
-                        goContent.GetComponent<RectTransform>().sizeDelta.x, chatTotoalHeight);
+                        goContent.GetComponent<RectTransform>().sizeDelta.x, chatTotalHeight);
                 }
 
 
@@ -590,46 +589,46 @@ namespace EmojiChat
             {
                 // Once the running height reaches 2000, the oldest row is removed and the
                 // remaining rows are laid out again from a fresh offset.
-                chatTotoalHeight = 50;
-                RectTransform rtf = goContent.transform.GetChild(0).GetComponent<RectTransform>();
+                chatTotalHeight = 50;
+                RectTransform oldestRow = goContent.transform.GetChild(0).GetComponent<RectTransform>();
 
                 if (chatPos.ContainsKey(tempGo.GetInstanceID()))
                 {
-                    chatPos.Remove(rtf.gameObject.GetInstanceID());
+                    chatPos.Remove(oldestRow.gameObject.GetInstanceID());
                 }
 
                 goContent.GetComponent<RectTransform>().sizeDelta = new Vector2(
-                    goContent.GetComponent<RectTransform>().sizeDelta.x, chatTotoalHeight);
-                rtf.SetParent(null);
-                Object.Destroy(rtf.gameObject);
+                    goContent.GetComponent<RectTransform>().sizeDelta.x, chatTotalHeight);
+                oldestRow.SetParent(null);
+                Object.Destroy(oldestRow.gameObject);
 
                 // The removed row is detached at once, so a second trim in the same frame takes the
                 // next row. The newly added bubble is the last child, so it is repositioned too.
                 for (int i = 0; i < goContent.transform.childCount; i++)
                 {
-                    RectTransform rtrh = goContent.transform.GetChild(i).GetComponent<RectTransform>();
+                    RectTransform row = goContent.transform.GetChild(i).GetComponent<RectTransform>();
 
-                    chatPos[rtrh.gameObject.GetInstanceID()] = new Vector3(chatPos[rtrh.gameObject.GetInstanceID()].x, -chatTotoalHeight, 0);
-                    rtrh.anchoredPosition = chatPos[rtrh.gameObject.GetInstanceID()];
+                    chatPos[row.gameObject.GetInstanceID()] = new Vector3(chatPos[row.gameObject.GetInstanceID()].x, -chatTotalHeight, 0);
+                    row.anchoredPosition = chatPos[row.gameObject.GetInstanceID()];
 
-                    DebugTool.Log(rtrh.name+ "///" + "刷新上移-原来的id坐标点" + "////" + rtrh.anchoredPosition);
+                    DebugTool.Log(row.name+ "///" + "刷新上移-原来的id坐标点" + "////" + row.anchoredPosition);
 
-                    EmojiChatText up_tx = rtrh.transform.Find("pop_img/chatContent").GetComponent<EmojiChatText>();
-                    if (up_tx.isEmoji)
+                    EmojiChatText rowText = row.transform.Find("pop_img/chatContent").GetComponent<EmojiChatText>();
+                    if (rowText.isEmoji)
                     {
                         // In the reflow an emoji row counts 120, while it counted 110 when it was
                         // first added.
-                        theirsHeight = 120;
+                        rowHeight = 120;
                         
                     }
                     else
                     {
-                        theirsHeight = up_tx.preferredHeight + heightOffset + PlayerHight + 25;
+                        rowHeight = rowText.preferredHeight + heightOffset + PlayerHeight + 25;
                     }
-                    chatTotoalHeight += theirsHeight;
+                    chatTotalHeight += rowHeight;
                 }
                 goContent.GetComponent<RectTransform>().sizeDelta = new Vector2(
-                    goContent.GetComponent<RectTransform>().sizeDelta.x, chatTotoalHeight);
+                    goContent.GetComponent<RectTransform>().sizeDelta.x, chatTotalHeight);
             }
 
 
@@ -638,9 +637,9 @@ namespace EmojiChat
             {
                 // The visible area is 561 - 100 = 461. Content 700 high is shifted up by 239 so
                 // its bottom shows.
-                float ssy = goContent.GetComponent<RectTransform>().rect.height - (561 - 100);
+                float scrollY = goContent.GetComponent<RectTransform>().rect.height - (561 - 100);
 
-                goContent.GetComponent<RectTransform>().anchoredPosition = new Vector2(goContent.GetComponent<RectTransform>().anchoredPosition.x, ssy);
+                goContent.GetComponent<RectTransform>().anchoredPosition = new Vector2(goContent.GetComponent<RectTransform>().anchoredPosition.x, scrollY);
             }
             // Arms the one-shot snap in ScrollBarValueChanged.
             isAddMessage = true;
@@ -692,10 +691,9 @@ namespace EmojiChat
 
         protected string addFaceName(string faceName)
         {
-            string emoji = faceName;
             // The 100x100 quad matches the font size of 100 used for emoji bubbles. The emojiname=
             // part is what HasEmoji looks for.
-            return "<quad width=100 height=100 emojiname=" + emoji + ">";
+            return "<quad width=100 height=100 emojiname=" + faceName + ">";
         }
 
 
@@ -717,8 +715,7 @@ namespace EmojiChat
 
             GameObject subgo = systemNotice.transform.Find("pop_img/chatContent").gameObject;
             EmojiChatText textsys = subgo.GetComponent<EmojiChatText>();
-            var s = msg;
-            textsys.text = s;
+            textsys.text = msg;
             // Notice height is preferredHeight + 20 + 20. For example, 30 gives 70.
             go.GetComponent<RectTransform>().sizeDelta = new Vector2(go.GetComponent<RectTransform>().sizeDelta.x, textsys.preferredHeight + heightOffset + 20);
 
@@ -754,8 +751,8 @@ namespace EmojiChat
         /// </summary>
         public ChattingLogic()
         {
-            chatTotoalHeight = 50f;
-            PlayerHight = 14f;
+            chatTotalHeight = 50f;
+            PlayerHeight = 14f;
             heightOffset = 20f;
             chatPos = new Dictionary<int, Vector3>();
             percentOfHeight = 0.7f;
