@@ -40,9 +40,9 @@ public class EmojiChatText : Text, IPointerClickHandler
         public float y;
         public float width;
         /// <summary>
-        /// Despite the name, this holds the matched length in characters, not an index.
+        /// The matched length in characters.
         /// </summary>
-        public int endIndex;//替换字符串的结束索引
+        public int length;
     }
     private static Dictionary<string, ImgInfo> imgInfoDic;
     private readonly UIVertex[] _tempVerts = new UIVertex[4];
@@ -130,7 +130,7 @@ public class EmojiChatText : Text, IPointerClickHandler
         {
             imgInfoDic = new Dictionary<string, ImgInfo>();
 
-            var splitText = System.Text.RegularExpressions.Regex.Split(emojitxt_text.text, "\n", System.Text.RegularExpressions.RegexOptions.Compiled);
+            var splitText = Regex.Split(emojitxt_text.text, "\n", RegexOptions.Compiled);
             for (int i = 1; i < splitText.Length; i++)
             {
                 var line = splitText[i];
@@ -141,7 +141,7 @@ public class EmojiChatText : Text, IPointerClickHandler
                 imgInfo.x = float.Parse(lineSplit[3]);
                 imgInfo.y = float.Parse(lineSplit[4]);
                 imgInfo.width = float.Parse(lineSplit[5]);
-                imgInfo.endIndex = 0;
+                imgInfo.length = 0;
                 imgInfoDic.Add(lineSplit[1], imgInfo);
             }
         }
@@ -159,7 +159,7 @@ public class EmojiChatText : Text, IPointerClickHandler
                 ImgInfo imgInfo;
                 if (imgInfoDic.TryGetValue(matches[i].Value, out imgInfo))
                 {
-                    imgInfo.endIndex = matches[i].Length; //匹配替换字符的结束位置
+                    imgInfo.length = matches[i].Length;
                     newPosImgs.Add(matches[i].Index, imgInfo);
                 }
             }
@@ -249,7 +249,7 @@ public class EmojiChatText : Text, IPointerClickHandler
                     int index = 0;
                     // Walks back through the replaced characters to find the last one still on the
                     // emoji's line.
-                    for (var j = imageInfo.endIndex - 1; j > 0; j--)
+                    for (var j = imageInfo.length - 1; j > 0; j--)
                     {
                         if (verts[i + j * 4].position.y >= verts[i + 3].position.y)
                         {
@@ -261,9 +261,9 @@ public class EmojiChatText : Text, IPointerClickHandler
 
                     if (index > 0)
                     {
-                        if (i + imageInfo.endIndex * 4 < verts.Count)//当前字符的某长+替换字符串有没有在同一行
+                        if (i + imageInfo.length * 4 < verts.Count)//当前字符的某长+替换字符串有没有在同一行
                         {
-                            imgTotalOffsetX = verts[i + imageInfo.endIndex * 4].position.x - verts[index].position.x;
+                            imgTotalOffsetX = verts[i + imageInfo.length * 4].position.x - verts[index].position.x;
                         }
                     }
                     for (var j = 0; j < 4; j++)
@@ -279,14 +279,14 @@ public class EmojiChatText : Text, IPointerClickHandler
                     // an inset of 1. uv1 carries the atlas rectangle.
                     var offset = newPosImgs[indexVerts].width / 32 / 2;
                     //UV值设置，4个顶点坐标总共是（0,0）（0,1）（1,1）（1,0），但是会根据实际显示裁剪uv坐标，所以不一定是这几个数，也有可能被裁剪成0.3
-                    _tempVerts[0].uv1 = new Vector2(newPosImgs[indexVerts].x + offset, newPosImgs[indexVerts].y + offset); ;
+                    _tempVerts[0].uv1 = new Vector2(newPosImgs[indexVerts].x + offset, newPosImgs[indexVerts].y + offset);
                     _tempVerts[1].uv1 = new Vector2(newPosImgs[indexVerts].x - offset + newPosImgs[indexVerts].width, newPosImgs[indexVerts].y + offset);
                     _tempVerts[2].uv1 = new Vector2(newPosImgs[indexVerts].x - offset + newPosImgs[indexVerts].width, newPosImgs[indexVerts].y - offset + newPosImgs[indexVerts].width);
                     _tempVerts[3].uv1 = new Vector2(newPosImgs[indexVerts].x + offset, newPosImgs[indexVerts].y - offset + newPosImgs[indexVerts].width);
                     toFill.AddUIVertexQuad(_tempVerts);
                     // Skips the vertices of all replaced characters, and the loop's ++i completes
-                    // the jump. For example, endIndex 1 gives i += 3 and moves to the next quad.
-                    i += 4 * imageInfo.endIndex - 1;
+                    // the jump. For example, a length of 1 gives i += 3 and moves to the next quad.
+                    i += 4 * imageInfo.length - 1;
 
                 }
                 else
