@@ -32,7 +32,7 @@ namespace ChatBase
         {
             if (null == _regex)
             {
-                _regex = new Regex(GetRegexFormBadWordString(), RegexOptions.IgnoreCase | RegexOptions.Compiled);
+                _regex = new Regex(GetRegexFromBadWordString(), RegexOptions.IgnoreCase | RegexOptions.Compiled);
             }
             return _regex;
         }
@@ -59,7 +59,7 @@ namespace ChatBase
         /// Each word becomes one alternative wrapped in runs of non-alphanumerics, so surrounding
         /// symbols are matched and masked with the word. Words are matched as plain text.
         /// </summary>
-        private static string GetRegexFormBadWordString()
+        private static string GetRegexFromBadWordString()
         {
             StringBuilder pattern = new StringBuilder();
             string[] badWords = GetBadWords();
@@ -83,14 +83,14 @@ namespace ChatBase
                 }
                 else if (REGEX_LETTER_NUMBER_START.IsMatch(word))
                 {
-                    string pattern1 = REGEX_NOP.Replace(Regex.Escape(word), "[^0-9A-ZZa-z]*");
-                    pattern.AppendFormat("|[^0-9A-ZZa-z]*({0})[^0-9A-ZZa-z]*", pattern1);
+                    string gapPattern = REGEX_NOP.Replace(Regex.Escape(word), "[^0-9A-ZZa-z]*");
+                    pattern.AppendFormat("|[^0-9A-ZZa-z]*({0})[^0-9A-ZZa-z]*", gapPattern);
                     continue;
                 }
                 else
                 {
-                    string pattern2 = REGEX_NOP.Replace(Regex.Escape(word), "[^0-9A-ZZa-z]*");
-                    pattern.AppendFormat("|[^0-9A-ZZa-z]*({0})[^0-9A-ZZa-z]*", pattern2);
+                    string gapPattern = REGEX_NOP.Replace(Regex.Escape(word), "[^0-9A-ZZa-z]*");
+                    pattern.AppendFormat("|[^0-9A-ZZa-z]*({0})[^0-9A-ZZa-z]*", gapPattern);
                     continue;
                 }
             }
@@ -145,13 +145,12 @@ namespace ChatBase
             string filtered = content;
             for (int j = 0; j < content.Length; j++)
             {
-                filtered = Recursion(filtered);
+                filtered = ReplaceFirstKeyword(filtered);
             }
-            content = filtered;
-            return content;
+            return filtered;
         }
 
-        private static string Recursion(string temp)
+        private static string ReplaceFirstKeyword(string temp)
         {
             for (int i = 0; i < m_KeyWords.Length; i++)
             {
