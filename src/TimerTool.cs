@@ -7,7 +7,7 @@ public class TimerTool
     /// <summary>
     /// 8 h × 3,600,000 ms = 28,800,000 ms, the UTC+8 offset.
     /// </summary>
-    const long TimeZoneChineseOne = 28800000L;
+    const long ChinaUtcOffsetMillis = 28800000L;
 
     /// <summary>
     /// Milliseconds since the Unix epoch, in UTC.
@@ -22,7 +22,7 @@ public class TimerTool
     public static DateTime getDateTime(long timeMillis)
     {
         // Returns China wall-clock time with DateTimeKind Unspecified.
-        return new DateTime((timeMillis + TimeZoneChineseOne) * TimeSpan.TicksPerMillisecond + startTicks);
+        return new DateTime((timeMillis + ChinaUtcOffsetMillis) * TimeSpan.TicksPerMillisecond + startTicks);
     }
     public static DateTime getDateTimeUTC(long timeMillis)
     {

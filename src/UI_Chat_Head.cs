@@ -63,7 +63,7 @@ public class UI_Chat_Head : ViewBasic
         if (this.type == 0)
             _name_txt.alignment = TextAnchor.UpperRight;
         else
-            _name_txt.alignment = TextAnchor.UpperLeft; ;
+            _name_txt.alignment = TextAnchor.UpperLeft;
     }
 
     void initHrefClickToWatchOther()
@@ -103,7 +103,7 @@ public class UI_Chat_Head : ViewBasic
             return;
         // The overlay clone is stretched over the label (anchors 0 to 1, zero offsets) and filled
         // with spaces. It stays hidden except briefly after a tap.
-        _findFriend = GameObject.Instantiate(text) as Text;
+        _findFriend = GameObject.Instantiate(text);
         _findFriend.name = ("findFriend");
         _findFriend.transform.SetParent(text.transform);
         RectTransform LinkRt = _findFriend.rectTransform;
